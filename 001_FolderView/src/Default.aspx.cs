@@ -114,7 +114,7 @@ namespace FolderView
 						dr["FileName"] = fi.Name;
 						dr["FileSize"] = CommonHelper.FormatBytes(fi.Length);
 						dr["FullFileName"] = Path.Combine(sFolderPath, Path.GetFileName(fi.Name));
-						dr["ContentType"] = ContentType.ResolveByPath(Path.Combine(sFullFolderPath, Path.GetFileName(fi.Name)));
+						dr["ContentType"] = Mediachase.FileUploader.Web.Util.ContentType.ResolveByPath(Path.Combine(sFullFolderPath, Path.GetFileName(fi.Name)));
 						iFilesSize += fi.Length;
 
 						dt.Rows.Add(dr);
