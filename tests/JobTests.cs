@@ -50,4 +50,39 @@ public class JobTests : IClassFixture<Apps>
 		apps.Post(FolderView, page, [button + ".x", "1", button + ".y", "1"]);
 		Assert.False(File.Exists(Files + "del.txt"));
 	}
+
+	[Fact]
+	public void HelloUploadListsPostedFiles()
+	{
+		string page = apps.Post("/HelloUpload/Default.aspx", apps.Get("/HelloUpload/Default.aspx"), ["btnUpload", "Upload"],
+			("mcHtmlInputFile", "a.txt", "text/plain", "abc"), ("mcHtmlInputFile", "b.png", "image/png", "12345"));
+		Assert.Contains("successfully uploaded.</DIV><hr>File Name: 'a.txt'<br>Content Length: 3 bytes<br>Content Type: 'text/plain", page);
+		Assert.Contains("<hr>File Name: 'b.png'<br>Content Length: 5 bytes<br>Content Type: 'image/png", page);
+	}
+
+	[Fact]
+	public void HelloUploadProgressGrowsToTotal()
+	{
+		Assert.Contains("id=\"fuProgress\"", apps.Get("/HelloUpload/Progress.aspx?uid=t5"));
+		byte[] body = Encoding.ASCII.GetBytes("--b\r\nContent-Disposition: form-data; name=\"f\"; filename=\"f\"\r\n\r\n" + new string('x', 200000) + "\r\n--b--\r\n");
+		using TcpClient tcp = new TcpClient("127.0.0.1", apps.Port) { ReceiveTimeout = 30000 };
+		NetworkStream stream = tcp.GetStream();
+		stream.Write(Encoding.ASCII.GetBytes("POST /HelloUpload/Default.aspx?uid=t5 HTTP/1.1\r\nHost: a\r\nConnection: close\r\n"
+			+ "Content-Type: multipart/form-data; boundary=b\r\nContent-Length: " + body.Length + "\r\n\r\n"));
+		long received = 0;
+		for (int sent = 0; sent < 200000; sent += 50000)
+		{
+			stream.Write(body, sent, 50000);
+			Thread.Sleep(400);
+			long[] figures = Progress();
+			Assert.Equal(body.Length, figures[1]);
+			Assert.InRange(figures[0], received + 1, body.Length - 1);
+			received = figures[0];
+		}
+		stream.Write(body, 200000, body.Length - 200000);
+		stream.CopyTo(Stream.Null);
+		Assert.Equal([body.Length, body.Length], Progress());
+	}
+
+	private long[] Progress() => apps.Get("/HelloUpload/Progress.aspx?progress=t5").Split(' ').Select(long.Parse).ToArray();
 }
