@@ -85,4 +85,45 @@ public class JobTests : IClassFixture<Apps>
 	}
 
 	private long[] Progress() => apps.Get("/HelloUpload/Progress.aspx?progress=t5").Split(' ').Select(long.Parse).ToArray();
+
+	[Fact]
+	public void GalleryShowsThumbnailsOfImagesOnly()
+	{
+		File.Copy(Apps.Root + "tests/wide.png", Images + "6.png", true);
+		File.WriteAllText(Images + "6.txt", "");
+		string page = apps.Get(Gallery);
+		Assert.Contains("<img src=\"GetImageTN.aspx?FileName=t-6.png\"", page);
+		Assert.Contains(">t-6.txt</label>", page);
+		Assert.DoesNotContain("FileName=t-6.txt", page);
+	}
+
+	[Fact]
+	public void ThumbnailKeepsAspect()
+	{
+		File.Copy(Apps.Root + "tests/wide.png", Images + "7 a.png", true);
+		HttpResponseMessage response = apps.Client.GetAsync("/ImageGallery/GetImageTN.aspx?FileName=t-7+a.png").Result;
+		Assert.Equal("image/jpeg", response.Content.Headers.ContentType!.MediaType);
+		byte[] jpeg = response.Content.ReadAsByteArrayAsync().Result;
+		int frame = Enumerable.Range(2, jpeg.Length - 9).First(i => jpeg[i] == 0xFF && jpeg[i + 1] == 0xC0);
+		Assert.Equal((50, 100), (jpeg[frame + 5] << 8 | jpeg[frame + 6], jpeg[frame + 7] << 8 | jpeg[frame + 8]));
+	}
+
+	[Fact]
+	public void GallerySavesUploadedFiles()
+	{
+		string page = apps.Get(Gallery);
+		page = apps.Post(Gallery, page, ["__EVENTTARGET", "lbtnSaveUploaded"], (Find(page, "name=\"(\\S+)\" type=\"file\""), "t-8.txt", "text/plain", "saved"));
+		Assert.Equal("saved", File.ReadAllText(Images + "8.txt"));
+		Assert.Contains(">t-8.txt</label>", page);
+	}
+
+	[Fact]
+	public void GalleryDeletesCheckedFilesOnly()
+	{
+		foreach (string name in new[] { "9 a.txt", "9b.txt", "9c.txt" })
+			File.WriteAllText(Images + name, "");
+		string page = apps.Get(Gallery), box = "name=\"(\\S+cbDelete)\" /><label[^>]*>t-";
+		apps.Post(Gallery, page, ["__EVENTTARGET", "lbtnDeleteSelected", Find(page, box + "9\\+a.txt<"), "on", Find(page, box + "9b.txt<"), "on"]);
+		Assert.Equal([Images + "9c.txt"], Directory.GetFiles(Apps.Root + "003_ImageGallery/Images", "t-9*"));
+	}
 }
