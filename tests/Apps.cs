@@ -18,7 +18,7 @@ public class Apps : IDisposable
 		start.Environment["MONO_PORT"] = FreePort().ToString();
 		host = Process.Start(start)!;
 		Client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:" + Port) };
-		for (int i = 0; i < 60 && !Client.GetAsync("/FolderView/Default.aspx").ContinueWith(t => t.IsCompletedSuccessfully).Result; i++)
+		for (int i = 0; i < 60 && !Client.GetAsync("/FolderView/Default.aspx").ContinueWith(t => t.IsCompletedSuccessfully && t.Result.IsSuccessStatusCode).Result; i++)
 			Thread.Sleep(1000);
 	}
 

@@ -98,12 +98,12 @@ public class JobTests : IClassFixture<Apps>
 	}
 
 	[Fact]
-	public void ThumbnailKeepsAspect()
+	public async Task ThumbnailKeepsAspect()
 	{
 		File.Copy(Apps.Root + "tests/wide.png", Images + "7 a.png", true);
-		HttpResponseMessage response = apps.Client.GetAsync("/ImageGallery/GetImageTN.aspx?FileName=t-7+a.png").Result;
+		HttpResponseMessage response = await apps.Client.GetAsync("/ImageGallery/GetImageTN.aspx?FileName=t-7+a.png");
 		Assert.Equal("image/jpeg", response.Content.Headers.ContentType!.MediaType);
-		byte[] jpeg = response.Content.ReadAsByteArrayAsync().Result;
+		byte[] jpeg = await response.Content.ReadAsByteArrayAsync();
 		int frame = Enumerable.Range(2, jpeg.Length - 9).First(i => jpeg[i] == 0xFF && jpeg[i + 1] == 0xC0);
 		Assert.Equal((50, 100), (jpeg[frame + 5] << 8 | jpeg[frame + 6], jpeg[frame + 7] << 8 | jpeg[frame + 8]));
 	}
