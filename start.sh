@@ -8,6 +8,7 @@ mkdir -p 001_FolderView/Files 003_ImageGallery/Images
 mod-mono-server4 --port $MONO_PORT --address 127.0.0.1 --nonstop \
 	--applications /FolderView:$ROOT/001_FolderView,/HelloUpload:$ROOT/002_HelloUpload,/ImageGallery:$ROOT/003_ImageGallery &
 mono=$!
+# in its own session: Apache signals its whole process group when it stops
 setsid apache2 -DFOREGROUND -f $ROOT/apache.conf &
 apache=$!
 trap 'kill $apache $mono 2>/dev/null; rm -rf $RUN' EXIT
