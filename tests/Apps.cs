@@ -3,7 +3,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
 
-// Starts the applications through start.sh on free ports, drives their pages as a browser does, deletes the tests' t-* files.
+// Starts the applications through start.sh on free ports, drives their pages as a browser does, deletes the tests' t-* files from the upload folders.
 public class Apps : IDisposable
 {
 	public static readonly string Root = Path.GetFullPath(AppContext.BaseDirectory + "../../../../");
@@ -51,7 +51,8 @@ public class Apps : IDisposable
 	{
 		Process.Start("kill", host.Id.ToString()).WaitForExit();
 		host.WaitForExit();
-		foreach (string file in Directory.GetFiles(Root, "t-*", SearchOption.AllDirectories))
-			File.Delete(file);
+		foreach (string folder in new[] { "001_FolderView/Files", "003_ImageGallery/Images" })
+			foreach (string file in Directory.GetFiles(Root + folder, "t-*"))
+				File.Delete(file);
 	}
 }
