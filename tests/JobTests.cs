@@ -106,6 +106,8 @@ public class JobTests : IClassFixture<Apps>
 		byte[] jpeg = await response.Content.ReadAsByteArrayAsync();
 		int frame = Enumerable.Range(2, jpeg.Length - 9).First(i => jpeg[i] == 0xFF && jpeg[i + 1] == 0xC0);
 		Assert.Equal((50, 100), (jpeg[frame + 5] << 8 | jpeg[frame + 6], jpeg[frame + 7] << 8 | jpeg[frame + 8]));
+		response = await apps.Client.GetAsync("/ImageGallery/GetImageTN.aspx?FileName=../../tests/wide.png");
+		Assert.False(response.IsSuccessStatusCode);
 	}
 
 	[Fact]

@@ -28,7 +28,7 @@ namespace ImageGallery
       string FolderRealPath = Server.MapPath(FolderPath);
       int MaxTNDimension = int.Parse( System.Configuration.ConfigurationManager.AppSettings["MaxTNDimension"]);
 
-      System.Drawing.Image img = System.Drawing.Image.FromFile(System.IO.Path.Combine(FolderRealPath, FileName));
+      System.Drawing.Image img = System.Drawing.Image.FromFile(System.IO.Path.Combine(FolderRealPath, System.IO.Path.GetFileName(FileName)));
       if (img != null)
       {
         System.Drawing.Image.GetThumbnailImageAbort imageCallBack = new System.Drawing.Image.GetThumbnailImageAbort(ThumbnailCallback);
