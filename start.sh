@@ -4,9 +4,9 @@
 cd "$(dirname "$0")"
 export ROOT=$PWD PORT=${PORT:-8080} RUN=$(mktemp -d)
 export MONO_PORT=${MONO_PORT:-$((PORT + 1))}
-mkdir -p 001_FolderView/Files 003_ImageGallery/Images
+mkdir -p FolderView/Files ImageGallery/Images
 mod-mono-server4 --port $MONO_PORT --address 127.0.0.1 --nonstop \
-	--applications /FolderView:$ROOT/001_FolderView,/HelloUpload:$ROOT/002_HelloUpload,/ImageGallery:$ROOT/003_ImageGallery &
+	--applications /FolderView:$ROOT/FolderView,/HelloUpload:$ROOT/HelloUpload,/ImageGallery:$ROOT/ImageGallery &
 mono=$!
 # in its own session: Apache signals its whole process group when it stops
 setsid apache2 -DFOREGROUND -f $ROOT/apache.conf &

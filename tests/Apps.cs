@@ -51,7 +51,7 @@ public class Apps : IDisposable
 	{
 		Process.Start("kill", host.Id.ToString()).WaitForExit();
 		host.WaitForExit();
-		foreach (string folder in new[] { "001_FolderView/Files", "003_ImageGallery/Images" })
+		foreach (string folder in new[] { "FolderView/Files", "ImageGallery/Images" })
 			foreach (string file in Directory.GetFiles(Root + folder, "t-*"))
 				File.Delete(file);
 	}

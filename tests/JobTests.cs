@@ -6,7 +6,7 @@ using Xunit;
 public class JobTests : IClassFixture<Apps>
 {
 	private const string FolderView = "/FolderView/Default.aspx", Gallery = "/ImageGallery/Default.aspx";
-	private static readonly string Files = Apps.Root + "001_FolderView/Files/t-", Images = Apps.Root + "003_ImageGallery/Images/t-";
+	private static readonly string Files = Apps.Root + "FolderView/Files/t-", Images = Apps.Root + "ImageGallery/Images/t-";
 	private readonly Apps apps;
 
 	public JobTests(Apps apps) => this.apps = apps;
@@ -19,7 +19,7 @@ public class JobTests : IClassFixture<Apps>
 		File.WriteAllText(Files + "list.txt", "12345");
 		string page = apps.Get(FolderView);
 		Assert.Contains("\"Files/t-list.txt\">t-list.txt</a></td><td>5 bytes</td><td>text/plain<", page);
-		Assert.Contains("lbFilesCount\">" + Directory.GetFiles(Apps.Root + "001_FolderView/Files").Length + "<", page);
+		Assert.Contains("lbFilesCount\">" + Directory.GetFiles(Apps.Root + "FolderView/Files").Length + "<", page);
 	}
 
 	[Fact]
@@ -37,9 +37,9 @@ public class JobTests : IClassFixture<Apps>
 	[Fact]
 	public void FolderViewSavesNothingWithoutFiles()
 	{
-		string[] before = Directory.GetFiles(Apps.Root + "001_FolderView/Files");
+		string[] before = Directory.GetFiles(Apps.Root + "FolderView/Files");
 		apps.Post(FolderView, apps.Get(FolderView), ["__EVENTTARGET", "lbSaveFiles"]);
-		Assert.Equal(before, Directory.GetFiles(Apps.Root + "001_FolderView/Files"));
+		Assert.Equal(before, Directory.GetFiles(Apps.Root + "FolderView/Files"));
 	}
 
 	[Fact]
@@ -126,6 +126,6 @@ public class JobTests : IClassFixture<Apps>
 			File.WriteAllText(Images + name, "");
 		string page = apps.Get(Gallery), box = "name=\"(\\S+cbDelete)\" /><label[^>]*>t-";
 		apps.Post(Gallery, page, ["__EVENTTARGET", "lbtnDeleteSelected", Find(page, box + "9\\+a.txt<"), "on", Find(page, box + "9b.txt<"), "on"]);
-		Assert.Equal([Images + "9c.txt"], Directory.GetFiles(Apps.Root + "003_ImageGallery/Images", "t-9*"));
+		Assert.Equal([Images + "9c.txt"], Directory.GetFiles(Apps.Root + "ImageGallery/Images", "t-9*"));
 	}
 }
