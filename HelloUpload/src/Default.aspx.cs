@@ -22,7 +22,7 @@ namespace HelloUpload
     protected void btnUpload_ServerClick(object sender, System.EventArgs e)
     {
       this.Response.Write(
-        string.Format(@"<DIV ms_positioning=""FlowLayout"" id=""Caption"" style=""FONT-SIZE: large; FONT-FAMILY: 'Arial Black'"">Files is successfully uploaded.</DIV>"));
+        @"<DIV ms_positioning=""FlowLayout"" id=""Caption"" style=""FONT-SIZE: large; FONT-FAMILY: 'Arial Black'"">Files is successfully uploaded.</DIV>");
       
       foreach (McHttpPostedFile file in this.mcHtmlInputFile.PostedFiles)
         this.Response.Write(string.Format(

@@ -125,7 +125,7 @@ namespace ImageGallery
                 dr["ImageName"] = Server.UrlEncode(fi.Name);
                 dr["ImageUrl"] = Path.Combine(FolderPath, fi.Name);
                 dr["ImageSize"] = CommonHelper.FormatBytes(fi.Length);
-                dr["IsImage"] = (bool)(Mediachase.FileUploader.Web.Util.ContentType.ResolveByPath(fi.Name).StartsWith("image"));
+                dr["IsImage"] = Mediachase.FileUploader.Web.Util.ContentType.ResolveByPath(fi.Name).StartsWith("image");
                 dt.Rows.Add(dr);
               }
 

@@ -12,7 +12,7 @@ namespace ImageGallery
       get
       {
         if (Request["FileName"] != null)
-          return Request["FileName"].ToString();
+          return Request["FileName"];
         return string.Empty;
       }
     }
